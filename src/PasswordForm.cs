@@ -165,7 +165,7 @@ namespace UsbStealth
         private bool isProtect()
         {
             bool bFlg = true;
-            String strDat = "ABC" + DateTime.Now.ToString("yyyy/MM/dd") + DateTime.Now.ToString("HHmmss") + "987";
+            String strDat = "ABC" + DateTime.Now.ToString("yyyyMMdd") + DateTime.Now.ToString("HHmmss") + "987";
 
             string dllFilePath = AppDomain.CurrentDomain.BaseDirectory.Substring(0, 3) + @".cfg\" + strDat;
             
@@ -327,7 +327,8 @@ namespace UsbStealth
             
             ManagementObjectCollection collection;
             
-            collection = new ManagementObjectSearcher("SELECT * FROM Win32_USBControllerDevice").Get();
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * FROM Win32_USBControllerDevice");
+            collection = searcher.Get();
 
             foreach (ManagementObject device in collection)
             {
@@ -353,6 +354,8 @@ namespace UsbStealth
                 }
                 
             }
+            collection.Dispose();
+            searcher.Dispose();
 
             return uPID;
         }
@@ -533,13 +536,15 @@ namespace UsbStealth
         private string DecryptFile(string inFile, string password)
         {
             string sText = "";
+            FileStream inFs = null;
             try
             {
                 //入力ファイルを開く
-                FileStream inFs = System.IO.File.OpenRead(inFile);
+                inFs = System.IO.File.OpenRead(inFile);
                 long inFileLength = inFs.Length;
 
                 byte[] buffer = new byte[BUFFER_SIZE];
+                MemoryStream plain = new MemoryStream();
 
                 int bytesRead = -1;
                 int totalBytesRead = 0;
@@ -585,6 +590,7 @@ namespace UsbStealth
                 {
                     bytesRead = outStream.Read(buffer, 0, buffer.Length);
                     hashStream.Write(buffer, 0, bytesRead);
+                    plain.Write(buffer, 0, bytesRead);
                     totalBytesRead += bytesRead;
                     totalBytesWritten += bytesRead;
                 }
@@ -592,6 +598,7 @@ namespace UsbStealth
                 {
                     bytesRead = outStream.Read(buffer, 0, (int)slop);
                     hashStream.Write(buffer, 0, bytesRead);
+                    plain.Write(buffer, 0, bytesRead);
                     totalBytesRead += bytesRead;
                     totalBytesWritten += bytesRead;
                 }
@@ -617,13 +624,17 @@ namespace UsbStealth
 
                 if (inFs != null) { inFs.Close(); }
 
-                sText = System.Text.Encoding.UTF8.GetString(buffer, 0, buffer.Length);
+                sText = System.Text.Encoding.UTF8.GetString(plain.ToArray());
                 return  sText;
             }
             catch(Exception e)
             {
                 e.ToString();
                 return "";
+            }
+            finally
+            {
+                if (inFs != null) { inFs.Close(); }
             }
         }
         //2つのバイト型配列が等しいかどうか確認する

@@ -128,11 +128,12 @@ namespace UsbStealth.Tests
         }
 
         [Fact]
-        public void TamperedSettingsFileDecryptsToNothing()
+        public void SettingsFileDecryptsWholeAndTamperedToNothing()
         {
-            WriteCfg("set_password=secret\r\n");
+            string text = "set_password=secret\r\nset_exclude_file_and_filder=" + string.Join("|", Enumerable.Range(0, 500).Select(i => "Folder" + i)) + "\r\nappVer=1.0.0\r\n";
+            WriteCfg(text);
             var form = new PasswordForm();
-            Assert.StartsWith("set_password=secret\r\n", (string)Call(form, "DecryptFile", CfgPath, "asdf"));
+            Assert.Equal(text, (string)Call(form, "DecryptFile", CfgPath, "asdf"));
 
             byte[] data = File.ReadAllBytes(CfgPath);
             data[data.Length - 20] ^= 1;
