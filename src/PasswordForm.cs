@@ -678,9 +678,9 @@ namespace UsbStealth
         }
 
         //ファイルを暗号化して、保存する
-        public void EncryptFile(string inFile, string outFile, string password)
+        public void EncryptFile(string plainText, string outFile, string password)
         {
-            byte[] data = System.Text.Encoding.UTF8.GetBytes(inFile);
+            byte[] data = System.Text.Encoding.UTF8.GetBytes(plainText);
             long plainTextSize = data.Length;
 
             //出力ファイルを開く
