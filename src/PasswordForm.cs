@@ -77,8 +77,7 @@ namespace UsbStealth
                    System.Environment.Exit(0);
                 }
 
-                string sProcessA = "UsbStart";
-                if (GetProcessesByNameNum(sProcessA)==1)
+                if (GetProcessesByNameNum("UsbStart")==1)
                 {
                     string ss;
                     ss = AppDomain.CurrentDomain.BaseDirectory.Substring(0, 3) + @".cfg\UsbWriteProtect.dll";
@@ -200,18 +199,11 @@ namespace UsbStealth
         }
         private int GetProcessesByNameNum(string strExeName)
         {
-            int iFlg = 0;
-
-            System.Diagnostics.Process[] ps = System.Diagnostics.Process.GetProcessesByName(strExeName.ToLower().Replace(".exe", ""));
-
-            iFlg = ps.Length;
-
-            return iFlg;
+            return System.Diagnostics.Process.GetProcessesByName(strExeName.ToLower().Replace(".exe", "")).Length;
         }
         private string getUserPassword()
         {
-            string password = "";
-            return password;
+            return "";
         }
 
         private string getAdminPassword()
@@ -226,8 +218,7 @@ namespace UsbStealth
         }
         private string getPassWordMiss()
         {
-            string password = "0,20";
-            return password;
+            return "0,20";
         }
         private string GetPassword(string ValueName)
         {
@@ -334,13 +325,12 @@ namespace UsbStealth
             {
                 try
                 {
-                    device.ToString();
                     string deviceId = (device["Dependent"] as string).Split('=')[1];
                     Match m = Regex.Match(deviceId, @"VID_[0-9|A-F]{4}&PID_[0-9|A-F]{4}");
                     
                     if (m.Success)
                     {
-                        string[] ss = m.Value.ToString().Split('&');
+                        string[] ss = m.Value.Split('&');
                         uPID = ss[1].Replace("PID_", "");
                         if (uPID.Equals(GlobalInfo.Usb_pid.Trim()))
                         {
@@ -361,9 +351,7 @@ namespace UsbStealth
         }
         private void setlblvalue()
         {
-            string strBf = GlobalInfo.Form_password_check.Trim();
-            string str = strBf.Replace("1.0", "2.0");
-            this.Text = str;
+            this.Text = GlobalInfo.Form_password_check.Trim().Replace("1.0", "2.0");
             lblPassword.Text = GlobalInfo.Label_password;
             button1.Text = GlobalInfo.Button_ok;
             lblMessage.Text = "";
@@ -379,13 +367,12 @@ namespace UsbStealth
 
                 if (!strWriteCfg.Trim().Equals(""))
                 {
-                    foreach (var strLine in strWriteCfg.Split('\n'))
+                    foreach (string str in strWriteCfg.Split('\n'))
                     {
-                        string str = strLine.ToString();
                         if (str.Trim().ToLower().Contains(form_password_check.ToLower()))
                         {
                             int i = form_password_check.Length + 1;
-                            GlobalInfo.Form_password_check = str.Substring(i, (str.Length - i)).Replace("\r", ""); ;
+                            GlobalInfo.Form_password_check = str.Substring(i, (str.Length - i)).Replace("\r", "");
                         }
                         else if (str.Trim().ToLower().Contains(label_password.ToLower()))
                         {
@@ -535,13 +522,11 @@ namespace UsbStealth
         //ファイルを復号化して、文字列として返す
         private string DecryptFile(string inFile, string password)
         {
-            string sText = "";
             FileStream inFs = null;
             try
             {
                 //入力ファイルを開く
                 inFs = System.IO.File.OpenRead(inFile);
-                long inFileLength = inFs.Length;
 
                 byte[] buffer = new byte[BUFFER_SIZE];
                 MemoryStream plain = new MemoryStream();
@@ -624,12 +609,10 @@ namespace UsbStealth
 
                 if (inFs != null) { inFs.Close(); }
 
-                sText = System.Text.Encoding.UTF8.GetString(plain.ToArray());
-                return  sText;
+                return System.Text.Encoding.UTF8.GetString(plain.ToArray());
             }
-            catch(Exception e)
+            catch
             {
-                e.ToString();
                 return "";
             }
             finally
